@@ -1,0 +1,19 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Opens the way to the application server: valueA is its host and valueB its port. The
+    /// contract requires a session, which net.tcp gives; the address ends in the contract's name.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        public T Channel { get; private set; }
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            Channel = factory.CreateChannel();
+        }
+    }
+}
