@@ -12,10 +12,16 @@ public class KSlKitinTests
     const string Puerto = "8091";
     static ServiceHost Host = KSlKitinServer.KSlKitinServer.IniciarServidor(Puerto);
 
-    static KSlKitin Conectado()
+    static KSlKitin SinLogin()
     {
         var kit = new KSlKitin();
         kit.Set_Appserver("localhost", Puerto);
+        return kit;
+    }
+
+    static KSlKitin Conectado()
+    {
+        var kit = SinLogin();
         object dataOut; string error;
         Assert.Equal(0, kit.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out error));
         return kit;
@@ -24,8 +30,7 @@ public class KSlKitinTests
     [Fact]
     public void ProgramLogin_AceptaUsuarioYDevuelveElTextoDelServidorAlRechazar()
     {
-        var kit = new KSlKitin();
-        kit.Set_Appserver("localhost", Puerto);
+        var kit = SinLogin();
         object dataOut; string error;
         Assert.Equal(0, kit.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out error));
         Assert.Equal(new object[] { "ana" }, (object[])dataOut);
@@ -107,8 +112,7 @@ public class KSlKitinTests
     [Fact]
     public void LlamadaSinLogin_LlegaComoCOMExceptionConElTextoDelServidor()
     {
-        var kit = new KSlKitin();
-        kit.Set_Appserver("localhost", Puerto);
+        var kit = SinLogin();
         var e = Assert.Throws<COMException>(() => kit.GenerarRMT(new object[] { 1 }));
         Assert.Contains("no ha sido iniciada", e.Message);
     }
