@@ -17,7 +17,7 @@ namespace KSlKitinServer
 
         // Shared by every session, and kept while the host is closed and opened again.
         static readonly Dictionary<string, Proveedor> Proveedores = new Dictionary<string, Proveedor>();
-        static SqliteConnection BaseDatos;
+        static readonly SqliteConnection BaseDatos = new SqliteConnection("Data Source=:memory:");
 
         string Usuario;
         object Empresa;
@@ -162,9 +162,9 @@ namespace KSlKitinServer
             ValidaSesion();
             var oValores = new List<object>();
             pDataOUT = new object[0]; pStError = "";
-            lock (Proveedores)
+            lock (BaseDatos)
             {
-                if (BaseDatos == null) { BaseDatos = new SqliteConnection("Data Source=:memory:"); BaseDatos.Open(); }
+                if (BaseDatos.State != System.Data.ConnectionState.Open) { BaseDatos.Open(); }
                 try
                 {
                     using (var oComando = new SqliteCommand(Convert.ToString(pDataIN[0]), BaseDatos))
