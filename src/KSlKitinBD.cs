@@ -349,11 +349,12 @@ namespace KSlKitinBD
 
         /// <summary>
         /// The arguments are kept so InicializaServer can build the same channel again. Any earlier
-        /// channel is replaced without being closed.
+        /// channel is aborted before it is replaced, which releases its factory too.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA; g_valueB = valueB; 
+            if (com != null) { ((IClientChannel)com).Abort(); }
             var factory = new ServiceWrapper<IKSlKitinWCF>(valueA, valueB);
             com = factory.Channel;
         }

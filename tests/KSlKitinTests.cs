@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
@@ -121,12 +122,14 @@ public class KSlKitinTests
     public void ServidorReiniciado_EjecutarSQLReconstruyeLaSesionYGenericInformaInactividad()
     {
         var sql = Conectado(); var generic = Conectado();
+        var canalViejo = (IClientChannel)typeof(KSlKitin).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sql);
         Host.Close();
         Host = KSlKitinServer.KSlKitinServer.IniciarServidor(Puerto);
 
         object dataOut; string error;
         Assert.Equal(0, sql.EjecutarSQL(new object[] { "SELECT 40 + 2" }, out dataOut, out error));
         Assert.Equal(new object[] { 42L }, (object[])dataOut);
+        Assert.Equal(CommunicationState.Closed, canalViejo.State);
         var e = Assert.Throws<COMException>(() => generic.Generic(new object[] { "x" }, out dataOut));
         Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
     }

@@ -14,6 +14,8 @@ namespace KactusDiscovery
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
             Channel = factory.CreateChannel();
+            // The factory lives as long as its channel: closing or aborting the channel releases it.
+            ((IClientChannel)Channel).Closed += delegate { factory.Abort(); };
         }
     }
 }
