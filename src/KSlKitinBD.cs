@@ -100,16 +100,14 @@ namespace KSlKitinBD
         {
             object[] Data2;
             // DBNull becomes { "" }; any other value must already be an object array.
-            if (!(Data is DBNull)) { Data2 = ((object[])(Data)); } else { Data2 = new object[] { "" }; }
+            if (!(Data is DBNull)) { Data2 = (object[])Data; } else { Data2 = new object[] { "" }; }
             try
-            {   object oData;
-                oData = com.AS_DataRequest(ProviderName, Data2);
-                return oData;
+            {   return com.AS_DataRequest(ProviderName, Data2);
             }
             catch (FaultException e)
             {throw new COMException(e.Message);}
             catch (CommunicationException e)
-            {InicializaServer();object oData;oData = com.AS_DataRequest(ProviderName, Data2);return oData;}
+            {InicializaServer();return com.AS_DataRequest(ProviderName, Data2);}
             catch (TimeoutException e)
             {throw new COMException(e.GetType().FullName + Message);}
             catch (Exception e)
@@ -119,12 +117,10 @@ namespace KSlKitinBD
         {
             try
             {
-                object oData;
-                oData = com.AS_GetProviderNames();
-                return oData;
+                return com.AS_GetProviderNames();
             }
             catch (FaultException e){throw new COMException(e.Message);}
-            catch (CommunicationException e){InicializaServer();object oData;	oData = com.AS_GetProviderNames();return oData;}
+            catch (CommunicationException e){InicializaServer();return com.AS_GetProviderNames();}
             catch (TimeoutException e){throw new COMException(e.GetType().FullName + Message);}
             catch (Exception e){throw new COMException(e.GetType().FullName + e.Message);}
         }
@@ -132,12 +128,10 @@ namespace KSlKitinBD
         {
             try
             {
-                object oData;
-                oData = com.AS_GetParams(ProviderName, ref OwnerData);
-                return oData;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException e){throw new COMException(e.Message);}
-            catch (CommunicationException e){InicializaServer();object oData;oData = com.AS_GetParams(ProviderName, ref OwnerData);return oData;}
+            catch (CommunicationException e){InicializaServer();return com.AS_GetParams(ProviderName, ref OwnerData);}
             catch (TimeoutException e){throw new COMException(e.GetType().FullName + Message);}
             catch (Exception e){throw new COMException(e.GetType().FullName + e.Message);}
         }
@@ -145,12 +139,10 @@ namespace KSlKitinBD
         {
             try
             {
-                object oData;
-                oData = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return oData;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException e){throw new COMException(e.Message);}
-            catch (CommunicationException e){InicializaServer();object oData;oData = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);return oData;}
+            catch (CommunicationException e){InicializaServer();return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);}
             catch (TimeoutException e){throw new COMException(e.GetType().FullName + Message);}
             catch (Exception e){throw new COMException(e.GetType().FullName + e.Message);}
         }
@@ -278,8 +270,8 @@ namespace KSlKitinBD
         public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
         {
             try
-            {   var pArrPrograma2 = (object[])pArrPrograma; object[] pDataOUT2;
-                com.BuscarPathProgramaArreglo(pArrPrograma2, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
+            {   object[] pDataOUT2;
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
                 pDataOUT = pDataOUT2;
             }
             catch (FaultException e)
@@ -295,9 +287,7 @@ namespace KSlKitinBD
         public int GenerarRMT(object pDataIN)
         {
             try
-            {   var pDataIN2 = (object[])pDataIN; int pResult;
-                pResult = com.GenerarRMT(pDataIN2);
-                return pResult;
+            {   return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {throw new COMException(e.Message);}
@@ -313,8 +303,7 @@ namespace KSlKitinBD
         {
             try
             {
-                var pDataINN = (object[])pDataIN;
-                com.AsignaEmpresa(pDataINN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {throw new COMException(e.Message);}
@@ -327,23 +316,22 @@ namespace KSlKitinBD
         }
 
         /// <summary>
-        /// Communication and timeout failures are retried once after InicializaServer; the input is
-        /// cast again inside the catch because the try block's local is out of scope there.
+        /// Communication and timeout failures are retried once after InicializaServer.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
             try
-            {   var pDataIN2 = (object[])pDataIN; object[] pDataOUT2; int pResult;
-                pResult = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
+            {   object[] pDataOUT2;
+                int pResult = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return pResult;
             }
             catch (FaultException e)
             {throw new COMException(e.Message);}
             catch (CommunicationException e)
-            {InicializaServer();var pDataIN2 = (object[])pDataIN;  object[] pDataOUT2; int pResult;pResult = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);pDataOUT = pDataOUT2;return pResult;}
+            {InicializaServer();object[] pDataOUT2;int pResult = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);pDataOUT = pDataOUT2;return pResult;}
             catch (TimeoutException e)
-            {InicializaServer();var pDataIN2 = (object[])pDataIN; object[] pDataOUT2; int pResult;pResult = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);pDataOUT = pDataOUT2;return pResult;}
+            {InicializaServer();object[] pDataOUT2;int pResult = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);pDataOUT = pDataOUT2;return pResult;}
             catch (Exception e) {throw new COMException(e.GetType().FullName + "  " + e.Message);}
         }
 
@@ -355,8 +343,7 @@ namespace KSlKitinBD
         {
             g_valueA = valueA; g_valueB = valueB; 
             if (com != null) { ((IClientChannel)com).Abort(); }
-            var factory = new ServiceWrapper<IKSlKitinWCF>(valueA, valueB);
-            com = factory.Channel;
+            com = new ServiceWrapper<IKSlKitinWCF>(valueA, valueB).Channel;
         }
         #endregion
 
