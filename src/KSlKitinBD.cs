@@ -74,7 +74,7 @@ namespace KSlKitinBD
             object[] Params2;
             // An array Params goes through as it is; any other value is wrapped in a one-item
             // array, so 5 becomes { 5 }.
-            if (Params is object[] && !(Params is DBNull)) { Params2 = (object[])Params; } else { Params2 = new object[] { Params }; }
+            if (Params is object[]) { Params2 = (object[])Params; } else { Params2 = new object[] { Params }; }
 
             try
             {   object oData;
@@ -348,7 +348,7 @@ namespace KSlKitinBD
         #endregion
 
         /// <summary>
-        /// Not subscribed to any channel event in the code shown.
+        /// Not subscribed to any channel event.
         /// </summary>
         void OnChannelFaulted(object sender, EventArgs e) { }
 
